@@ -1,0 +1,160 @@
+using Microsoft.Win32;
+
+namespace Updater
+{
+    /// <summary>
+    /// Thin wrappers over Microsoft.Win32 registry keys; every method takes the hive root plus a
+    /// subkey path relative to it.
+    /// </summary>
+    public class RegistryHelper
+    {
+        #region 获取注册表项的指定数据项的值
+
+        /// <summary>
+
+        /// 获取注册表项的指定数据项的值
+
+        /// </summary>
+
+        /// <param name="root">主键的根目录</param>
+
+        /// <param name="subkey">要创建或打开的根目录中子键的名称或路径</param>
+
+        /// <param name="name">数据项名称</param>
+
+        /// <returns></returns>
+
+        public string GetRegistryData(RegistryKey root, string subkey, string name)
+        {
+            string registData = "";
+
+            // Opened writable even though only read; a missing subkey yields null and the method
+            // returns an empty string rather than throwing.
+            RegistryKey folder = root.OpenSubKey(subkey, true);
+
+            if (folder != null)
+            {
+                // A missing value and a null value both collapse to an empty string, so callers
+                // cannot tell them from a stored empty string.
+                registData = folder.GetValue(name)?.ToString() ?? "";
+            }
+
+            return registData;
+        }
+
+        #endregion
+
+        #region 在注册表指定项下创建新数据项
+
+        /// <summary>
+
+        /// 在注册表指定项下创建新数据项
+
+        /// 如果该数据项已存在,则改写其值
+
+        /// </summary>
+
+        /// <param name="root">主键的根目录</param>
+
+        /// <param name="subkey">要创建或打开的根目录中子键的名称或路径</param>
+
+        /// <param name="name">数据项名称</param>
+
+        /// <param name="value">数据项值</param>
+
+        public void SetRegistryData(RegistryKey root, string subkey, string name, string value)
+        {
+            // CreateSubKey opens the key if it already exists, so an existing value of the same
+            // name is overwritten.
+            RegistryKey key = root.CreateSubKey(subkey);
+
+            key.SetValue(name, value);
+
+        }
+
+        #endregion
+
+        #region 删除注册表数据项
+
+        /// <summary>
+
+        /// 删除注册表数据项
+
+        /// </summary>
+
+        /// <param name="root">主键的根目录</param>
+
+        /// <param name="subkey">要创建或打开的根目录中子键的名称或路径</param>
+
+        /// <param name="name">数据项名称</param>
+
+        public void DeleteRegist(RegistryKey root, string subkey, string name)
+        {
+
+            RegistryKey folder = root.OpenSubKey(subkey, true);
+
+            // This assumes the subkey exists; OpenSubKey returns null for a missing key.
+            string[] keyNames = folder.GetSubKeyNames();
+
+            foreach (var item in keyNames)
+            {
+
+                if (item == name)
+                {
+
+                    // Despite the parameter name, this removes a child key and its whole tree, not
+                    // a value.
+                    folder.DeleteSubKeyTree(name);
+
+                }
+
+            }
+
+        }
+
+        #endregion
+
+        #region 判断数据项是否存在
+
+        /// <summary>
+
+        /// 判断数据项是否存在
+
+        /// </summary>
+
+        /// <param name="root">主键的根目录</param>
+
+        /// <param name="subkey">要创建或打开的根目录中子键的名称或路径</param>
+
+        /// <param name="name">数据项名称</param>
+
+        public bool IsRegistryExist(RegistryKey root, string subkey, string name)
+        {
+
+            bool _exit = false;
+
+            RegistryKey key = root.OpenSubKey(subkey, true);
+
+            // Checks child key names, not value names, so a value stored with SetRegistryData is
+            // not found here.
+            string[] keyNames = key.GetSubKeyNames();
+
+            foreach (var item in keyNames)
+            {
+                // Comparison is ordinal and case-sensitive, while registry key names are
+                // case-insensitive.
+                if (item == name)
+                {
+                    _exit = true;
+
+                    return _exit;
+                }
+            }
+
+            return _exit;
+
+        }
+
+        #endregion
+    }
+}

@@ -72,7 +72,7 @@ namespace Updater
             var registry = new RegistryHelper();
 
             // Per-user install location; an absent key or value means first-time setup.
-            var path = registry.GetRegistryData(Registry.CurrentUser, @"SOFTWARE\ELRABEX\Install", "InstallPath");
+            var path = registry.GetRegistryData(Registry.CurrentUser, @"SOFTWARE\CZB\Install", "InstallPath");
 
             if (string.IsNullOrEmpty(path))
             {
@@ -92,7 +92,7 @@ namespace Updater
         {
             try
             {
-                var file = Path.Combine(setupPath, "ELRABEX.exe");
+                var file = Path.Combine(setupPath, "CZB.exe");
 
                 var fvInfo = FileVersionInfo.GetVersionInfo(file);
 
@@ -177,6 +177,7 @@ namespace Updater
             }, (errCode, errMsg) =>
             {
                 MessageBox.Show(errMsg);
+                this.Close();
             }, "GET", true, resultStr =>
             {
                 try

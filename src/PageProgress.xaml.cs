@@ -225,8 +225,8 @@ namespace Updater
                     return;
                 }
                 fileStream.Write(bArr, 0, size);
-                size = requestStream.Read(bArr, 0, bArr.Length);
                 recvBytes += size;
+                size = requestStream.Read(bArr, 0, bArr.Length);
 
                 double progress = 1.0 * recvBytes / totalBytes * 100;
                 updateInfo.Progress = progress;

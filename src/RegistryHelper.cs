@@ -1,3 +1,4 @@
+using System;
 using Microsoft.Win32;
 
 namespace Updater
@@ -37,6 +38,7 @@ namespace Updater
                 // A missing value and a null value both collapse to an empty string, so callers
                 // cannot tell them from a stored empty string.
                 registData = folder.GetValue(name)?.ToString() ?? "";
+                folder.Close();
             }
 
             return registData;
@@ -69,6 +71,7 @@ namespace Updater
             RegistryKey key = root.CreateSubKey(subkey);
 
             key.SetValue(name, value);
+            key.Close();
 
         }
 
@@ -93,22 +96,28 @@ namespace Updater
 
             RegistryKey folder = root.OpenSubKey(subkey, true);
 
-            // This assumes the subkey exists; OpenSubKey returns null for a missing key.
-            string[] keyNames = folder.GetSubKeyNames();
+            // OpenSubKey returns null for a missing key, which leaves nothing to delete.
+            if (folder == null)
+            {
+                return;
+            }
+
+            string[] keyNames = folder.GetValueNames();
 
             foreach (var item in keyNames)
             {
 
-                if (item == name)
+                if (string.Equals(item, name, StringComparison.OrdinalIgnoreCase))
                 {
 
-                    // Despite the parameter name, this removes a child key and its whole tree, not
-                    // a value.
-                    folder.DeleteSubKeyTree(name);
+                    // Removes the value written by SetRegistryData.
+                    folder.DeleteValue(name);
 
                 }
 
             }
+
+            folder.Close();
 
         }
 
@@ -135,15 +144,20 @@ namespace Updater
 
             RegistryKey key = root.OpenSubKey(subkey, true);
 
-            // Checks child key names, not value names, so a value stored with SetRegistryData is
-            // not found here.
-            string[] keyNames = key.GetSubKeyNames();
+            // A missing subkey holds no value.
+            if (key == null)
+            {
+                return _exit;
+            }
+
+            // Checks value names, as stored with SetRegistryData.
+            string[] keyNames = key.GetValueNames();
+            key.Close();
 
             foreach (var item in keyNames)
             {
-                // Comparison is ordinal and case-sensitive, while registry key names are
-                // case-insensitive.
-                if (item == name)
+                // Registry value names are case-insensitive.
+                if (string.Equals(item, name, StringComparison.OrdinalIgnoreCase))
                 {
                     _exit = true;
 

@@ -39,9 +39,9 @@ namespace Updater
         public string errorMsg { get; set; }
 
         /// <summary>
-        /// Lets the JSON carry an explicit null result without failing deserialization.
+        /// Lets the JSON carry a null result, or none at all as an error reply does, without failing deserialization.
         /// </summary>
-        [JsonProperty(Required = Required.AllowNull)]
+        [JsonProperty(Required = Required.Default)]
         public T result { get; set; }
 
         public string msg { get; set; }

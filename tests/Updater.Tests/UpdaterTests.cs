@@ -29,6 +29,23 @@ namespace Updater.Tests
         }
 
         [Fact]
+        public void MissingSubkeyIsReportedAbsent()
+        {
+            var registry = new RegistryHelper();
+
+            Assert.False(registry.IsRegistryExist(Registry.CurrentUser, @"SOFTWARE\UpdaterTests\" + Guid.NewGuid().ToString("N"), "InstallPath"));
+        }
+
+        [Fact]
+        public void EnvelopeWithoutResultIsRead()
+        {
+            var response = JsonConvert.DeserializeObject<WTResponse<string>>("{\"errorCode\":\"500\",\"errorMsg\":\"busy\"}");
+
+            Assert.Equal("500", response.errorCode);
+            Assert.Null(response.result);
+        }
+
+        [Fact]
         public void VersionAnswerCarriesVersionInfo()
         {
             string json = "{\"code\":200,\"msg\":\"ok\",\"object\":{\"appName\":\"windows\",\"latestVersion\":\"2.5\","

@@ -42,7 +42,7 @@ namespace Updater
             byte[] bytes = (byte[])rm.GetObject(assemblyName);
 
             // 返回程序集
-            return Assembly.Load(bytes);
+            return bytes == null ? null : Assembly.Load(bytes);
         }
 
     }

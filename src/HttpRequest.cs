@@ -72,12 +72,13 @@ namespace Updater
 
                     var responseReader = new StreamReader(httpResponse.GetResponseStream(), Encoding.GetEncoding(encoding));
                     requestString = responseReader.ReadToEnd();
+                    httpResponse.Close();
 
 
                 }
                 catch (Exception ex)
                 {
-                    Application.Current.Dispatcher.Invoke(delegate
+                    Application.Current?.Dispatcher.Invoke(delegate
                     {
                         onFail("-999998", "网络请求失败，请检查是否网络通畅\n具体错误：" + ex.Message);
                     });
@@ -89,7 +90,7 @@ namespace Updater
                     if (!isConvertToGeneric)
                     {
                         WTResponsePreCheck preCheckInfo = JsonConvert.DeserializeObject<WTResponsePreCheck>(requestString);
-                        Application.Current.Dispatcher.Invoke(delegate
+                        Application.Current?.Dispatcher.Invoke(delegate
                         {
 
 
@@ -154,8 +155,11 @@ namespace Updater
                 }
                 catch (Exception ex)
                 {
-                    onFail("-999999", "解析Json时发生错误：" + ex.Message + ex.StackTrace);
-                    MessageBox.Show("错误信息:\n" + ex.Message + "堆栈信息:\n" + ex.StackTrace);
+                    Application.Current?.Dispatcher.Invoke(delegate
+                    {
+                        onFail("-999999", "解析Json时发生错误：" + ex.Message + ex.StackTrace);
+                        MessageBox.Show("错误信息:\n" + ex.Message + "堆栈信息:\n" + ex.StackTrace);
+                    });
 
 
                 }
@@ -202,11 +206,12 @@ namespace Updater
                     }
                     var responseReader = new StreamReader(httpResponse.GetResponseStream(), Encoding.GetEncoding(encoding));
                     requestString = responseReader.ReadToEnd();
+                    httpResponse.Close();
 
                 }
                 catch (Exception)
                 {
-                    Application.Current.Dispatcher.Invoke(delegate
+                    Application.Current?.Dispatcher.Invoke(delegate
                     {
                         onFail("-999998", "网络请求失败，请检查是否网络通畅");
                     });
@@ -214,13 +219,31 @@ namespace Updater
                     return;
                 }
 
-                WTEasyResponse resObj = JsonConvert.DeserializeObject<WTEasyResponse>(requestString);
+                WTEasyResponse resObj;
+                try
+                {
+                    resObj = JsonConvert.DeserializeObject<WTEasyResponse>(requestString);
+                }
+                catch (Exception ex)
+                {
+                    Application.Current?.Dispatcher.Invoke(delegate
+                    {
+                        onFail("-999999", "解析Json时发生错误：" + ex.Message);
+                    });
+
+                    return;
+                }
                 if (Application.Current == null)
                 {
                     return;
                 }
                 Application.Current.Dispatcher.Invoke(delegate
                 {
+                    if (resObj == null)
+                    {
+                        onFail("-999998", "网络请求失败，请检查是否网络通畅");
+                        return;
+                    }
                     if (resObj.result)
                     {
                         onSuccess(resObj.result);
@@ -272,11 +295,12 @@ namespace Updater
                     }
                     var responseReader = new StreamReader(httpResponse.GetResponseStream(), Encoding.GetEncoding(encoding));
                     requestString = responseReader.ReadToEnd();
+                    httpResponse.Close();
 
                 }
                 catch (Exception)
                 {
-                    Application.Current.Dispatcher.Invoke(delegate
+                    Application.Current?.Dispatcher.Invoke(delegate
                     {
                         onFail("-999998", "网络请求失败，请检查是否网络通畅");
                     });
@@ -284,13 +308,31 @@ namespace Updater
                     return;
                 }
 
-                WTResponseListResult<T> resObj = JsonConvert.DeserializeObject<WTResponseListResult<T>>(requestString);
+                WTResponseListResult<T> resObj;
+                try
+                {
+                    resObj = JsonConvert.DeserializeObject<WTResponseListResult<T>>(requestString);
+                }
+                catch (Exception ex)
+                {
+                    Application.Current?.Dispatcher.Invoke(delegate
+                    {
+                        onFail("-999999", "解析Json时发生错误：" + ex.Message);
+                    });
+
+                    return;
+                }
                 if (Application.Current == null)
                 {
                     return;
                 }
                 Application.Current.Dispatcher.Invoke(delegate
                 {
+                    if (resObj == null)
+                    {
+                        onFail("-999998", "网络请求失败，请检查是否网络通畅");
+                        return;
+                    }
 
                     if (!isOldAPIVersion)
                     {

@@ -38,7 +38,7 @@ namespace Updater
             // Kept hidden until the version request succeeds, so no empty window flashes up on
             // failure.
             this.Visibility = Visibility.Hidden;
-            BeginGetLastestVersion();
+            BeginGetLatestVersion();
         }
 
         private void frame_Navigated(object sender, System.Windows.Navigation.NavigationEventArgs e)
@@ -54,8 +54,8 @@ namespace Updater
             
             if (string.IsNullOrEmpty(setupPath))
             {
-                var pageSetupLocaltion = new PageSetupLocation(versionInfo);
-                frame.Content = pageSetupLocaltion;
+                var pageSetupLocation = new PageSetupLocation(versionInfo);
+                frame.Content = pageSetupLocation;
             }
             else
             {
@@ -162,7 +162,7 @@ namespace Updater
             }
         }
 
-        private void BeginGetLastestVersion()
+        private void BeginGetLatestVersion()
         {
             var wtRequest = new WTRequest();
 

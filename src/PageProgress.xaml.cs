@@ -85,7 +85,7 @@ namespace Updater
             {
                 try
                 {
-                    InitalFileWhiteList();
+                    InitialFileWhiteList();
                     BeginCheckUpdate();
 
                     //下载新的文件
@@ -98,7 +98,7 @@ namespace Updater
                     WriteRegistry();
 
                     //生成快捷方式
-                    CreateShotcut();
+                    CreateShortcut();
 
                 }
                 catch (Exception ex)
@@ -125,7 +125,7 @@ namespace Updater
 
         private List<string> fileWhiteList = new List<string>();
 
-        private void InitalFileWhiteList()
+        private void InitialFileWhiteList()
         {
             fileWhiteList.Add("d3dcompiler_47.dll");
             fileWhiteList.Add("libcef.dll");
@@ -142,7 +142,7 @@ namespace Updater
 
         private string downloadFilePath = Environment.GetFolderPath(Environment.SpecialFolder.InternetCache) + "\\czb_temp.zip";
 
-        private void CreateShotcut()
+        private void CreateShortcut()
         {
 
             if (isCancelled)

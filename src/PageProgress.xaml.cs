@@ -186,25 +186,25 @@ namespace Updater
         {
             string temp = System.IO.Path.GetDirectoryName(path) + "\\temp";
             Directory.CreateDirectory(temp);
-            string downloadFilePath = Environment.GetFolderPath(Environment.SpecialFolder.InternetCache) + "\\.temp";
-            if (File.Exists(downloadFilePath))
+            string tempFilePath = Environment.GetFolderPath(Environment.SpecialFolder.InternetCache) + "\\.temp";
+            if (File.Exists(tempFilePath))
             {
-                File.Delete(downloadFilePath);
+                File.Delete(tempFilePath);
             }
 
-            FileStream fileStream = new FileStream(downloadFilePath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
+            FileStream fileStream = new FileStream(tempFilePath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
 
             //创建下载文件的请求
             HttpWebRequest request = HttpWebRequest.Create(url) as HttpWebRequest;
 
-            HttpWebResponse responseStream = request.GetResponse() as HttpWebResponse;
-            long totalBytes = responseStream.ContentLength;
+            HttpWebResponse response = request.GetResponse() as HttpWebResponse;
+            long totalBytes = response.ContentLength;
             long recvBytes = 0;
 
-            Stream requestStream = responseStream.GetResponseStream();
+            Stream responseStream = response.GetResponseStream();
 
-            byte[] bArr = new byte[1024];
-            int size = requestStream.Read(bArr, 0, bArr.Length);
+            byte[] buffer = new byte[1024];
+            int size = responseStream.Read(buffer, 0, buffer.Length);
 
             while (size > 0)
             {
@@ -214,8 +214,8 @@ namespace Updater
                     try
                     {
                         fileStream.Close();
-                        requestStream.Close();
-                        File.Delete(downloadFilePath);
+                        responseStream.Close();
+                        File.Delete(tempFilePath);
                     }
                     catch (Exception)
                     {
@@ -224,9 +224,9 @@ namespace Updater
 
                     return;
                 }
-                fileStream.Write(bArr, 0, size);
+                fileStream.Write(buffer, 0, size);
                 recvBytes += size;
-                size = requestStream.Read(bArr, 0, bArr.Length);
+                size = responseStream.Read(buffer, 0, buffer.Length);
 
                 double progress = 1.0 * recvBytes / totalBytes * 100;
                 updateInfo.Progress = progress;
@@ -236,7 +236,7 @@ namespace Updater
 
             updateInfo.State = string.Format("正在解压文件，请耐心等待...");
             fileStream.Close();
-            requestStream.Close();
+            responseStream.Close();
 
             if (File.Exists(path))
             {
@@ -244,11 +244,11 @@ namespace Updater
             }
 
 
-            File.Move(downloadFilePath, path);
+            File.Move(tempFilePath, path);
 
-            if (File.Exists(downloadFilePath))
+            if (File.Exists(tempFilePath))
             {
-                File.Delete(downloadFilePath);
+                File.Delete(tempFilePath);
             }
 
         }
@@ -271,8 +271,8 @@ namespace Updater
             this.Dispatcher.Invoke(delegate
             {
                 wallPaperIndex = 0;
-                PageSetupComplete pageUpdate = new PageSetupComplete(setupPath);
-                this.NavigationService.Navigate(pageUpdate);
+                PageSetupComplete pageSetupComplete = new PageSetupComplete(setupPath);
+                this.NavigationService.Navigate(pageSetupComplete);
             });
 
 

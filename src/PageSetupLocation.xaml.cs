@@ -54,8 +54,8 @@ namespace Updater
 
         private void BeginSetup()
         {
-            PageProgress updatePage = new PageProgress(versionInfo,txtPath.Text);
-            this.NavigationService.Navigate(updatePage);
+            PageProgress pageProgress = new PageProgress(versionInfo,txtPath.Text);
+            this.NavigationService.Navigate(pageProgress);
         }
 
         public void Cancel()

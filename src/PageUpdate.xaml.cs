@@ -67,8 +67,8 @@ namespace Updater
 
         private void BeginSetup()
         {
-            PageProgress updatePage = new PageProgress(versionInfo, setupPath);
-            this.NavigationService.Navigate(updatePage);
+            PageProgress pageProgress = new PageProgress(versionInfo, setupPath);
+            this.NavigationService.Navigate(pageProgress);
         }
 
         public void Cancel()

@@ -102,9 +102,9 @@ namespace Updater
                 return;
             }
 
-            string[] keyNames = folder.GetValueNames();
+            string[] valueNames = folder.GetValueNames();
 
-            foreach (var item in keyNames)
+            foreach (var item in valueNames)
             {
 
                 if (string.Equals(item, name, StringComparison.OrdinalIgnoreCase))
@@ -140,32 +140,32 @@ namespace Updater
         public bool IsRegistryExist(RegistryKey root, string subkey, string name)
         {
 
-            bool _exit = false;
+            bool exists = false;
 
             RegistryKey key = root.OpenSubKey(subkey, true);
 
             // A missing subkey holds no value.
             if (key == null)
             {
-                return _exit;
+                return exists;
             }
 
             // Checks value names, as stored with SetRegistryData.
-            string[] keyNames = key.GetValueNames();
+            string[] valueNames = key.GetValueNames();
             key.Close();
 
-            foreach (var item in keyNames)
+            foreach (var item in valueNames)
             {
                 // Registry value names are case-insensitive.
                 if (string.Equals(item, name, StringComparison.OrdinalIgnoreCase))
                 {
-                    _exit = true;
+                    exists = true;
 
-                    return _exit;
+                    return exists;
                 }
             }
 
-            return _exit;
+            return exists;
 
         }
 

@@ -55,10 +55,9 @@ namespace Updater
                     if (method == "POST")
                     {
                         sPostParamJsonStr = JsonConvert.SerializeObject(requestInfo.paramDict);
-                        string content = sPostParamJsonStr;
                         using (var writer = new StreamWriter(httpRequest.GetRequestStream()))
                         {//Send your request:
-                            writer.Write(content); //your JSON data
+                            writer.Write(sPostParamJsonStr); //your JSON data
                             writer.Close();
                         }
                     }
@@ -190,10 +189,9 @@ namespace Updater
                     httpRequest.Headers.Add("userType", "1");
 
                     string sPostParamJsonStr = JsonConvert.SerializeObject(requestInfo.paramDict);
-                    string content = sPostParamJsonStr;
                     using (var writer = new StreamWriter(httpRequest.GetRequestStream()))
                     {//Send your request:
-                        writer.Write(content); //your JSON data
+                        writer.Write(sPostParamJsonStr); //your JSON data
                         writer.Close();
                     }
 

@@ -41,7 +41,7 @@ namespace Updater
             BeginGetLatestVersion();
         }
 
-        private void frame_Navigated(object sender, System.Windows.Navigation.NavigationEventArgs e)
+        private void frame_Navigated(object sender, NavigationEventArgs e)
         {
             var page = frame.Content as ICancellablePage;
             // Every page put in the frame must implement ICancellablePage, or this throws.
@@ -141,7 +141,7 @@ namespace Updater
                 return;
             }
 
-            if (e.OriginalSource is System.Windows.Controls.Image || e.OriginalSource is Grid)
+            if (e.OriginalSource is Image || e.OriginalSource is Grid)
             {
                 this.DragMove();
             }

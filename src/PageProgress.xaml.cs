@@ -48,7 +48,7 @@ namespace Updater
 
             //轮播动图的计时器
             DispatcherTimer timer = new DispatcherTimer();
-            timer.Tick += new EventHandler(timer_Tick);
+            timer.Tick += timer_Tick;
             timer.Interval = new TimeSpan(0, 0, 0, 5);
             timer.Start();
 
@@ -234,7 +234,7 @@ namespace Updater
 
             }
 
-            updateInfo.State = string.Format("正在解压文件，请耐心等待...");
+            updateInfo.State = "正在解压文件，请耐心等待...";
             fileStream.Close();
             responseStream.Close();
 
@@ -261,7 +261,7 @@ namespace Updater
                 return;
             }
 
-            string tempPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.InternetCache) + "\\" + Guid.NewGuid().ToString();
+            string tempPath = Environment.GetFolderPath(Environment.SpecialFolder.InternetCache) + "\\" + Guid.NewGuid().ToString();
 
             ZipFile.ExtractToDirectory(downloadFilePath, tempPath);
             File.Delete(downloadFilePath);

@@ -31,9 +31,9 @@ namespace Updater
             {
                 btnGiveup.Visibility = Visibility.Visible;
             }
-            else if ( isNeedUpdate == true && isNeedUpdate.HasValue )
+            else if ( isNeedUpdate == true )
             {
-                this.lblUpdateSuggestion.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
+                this.lblUpdateSuggestion.HorizontalAlignment = HorizontalAlignment.Center;
                 this.lblUpdateSuggestion.Margin = new Thickness(0, 442, 0, 0);
 
                 this.lblUpdateSuggestion.Content = "您的版本过旧，本次更新对您很重要";
@@ -86,7 +86,7 @@ namespace Updater
             //更新功能跳过
             try
             {
-                System.Diagnostics.Process.Start(setupPath + "\\CZB.exe", "GiveupUpdate");
+                Process.Start(setupPath + "\\CZB.exe", "GiveupUpdate");
                 Application.Current.Shutdown();
             }
             catch(System.ComponentModel.Win32Exception ex) when (ex.NativeErrorCode == 2)
@@ -95,7 +95,7 @@ namespace Updater
                 if (result == MessageBoxResult.Yes)
                     onClickSetup(null, null);
             }
-            catch(System.IO.FileNotFoundException)
+            catch(FileNotFoundException)
             {
                 var result = MessageBox.Show("安装目录中找不到您的成长保应用程序，是否利用本次更新尽心修复？", "系统提示", MessageBoxButton.YesNo);
                 if (result == MessageBoxResult.Yes)

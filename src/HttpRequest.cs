@@ -35,7 +35,7 @@ namespace Updater
                 string sRequestUrl = GlobalData.getServerAddress() + requestInfo.api;
 
                 string sPostParamJsonStr;
-                string requestString = "";
+                string responseString = "";
 
                 //Api请求对象
                 HttpWebRequest httpRequest = (HttpWebRequest)WebRequest.Create(sRequestUrl);
@@ -70,7 +70,7 @@ namespace Updater
                     }
 
                     var responseReader = new StreamReader(httpResponse.GetResponseStream(), Encoding.GetEncoding(encoding));
-                    requestString = responseReader.ReadToEnd();
+                    responseString = responseReader.ReadToEnd();
                     httpResponse.Close();
 
 
@@ -88,7 +88,7 @@ namespace Updater
                 {
                     if (!isConvertToGeneric)
                     {
-                        WTResponsePreCheck preCheckInfo = JsonConvert.DeserializeObject<WTResponsePreCheck>(requestString);
+                        WTResponsePreCheck preCheckInfo = JsonConvert.DeserializeObject<WTResponsePreCheck>(responseString);
                         Application.Current?.Dispatcher.Invoke(delegate
                         {
 
@@ -105,7 +105,7 @@ namespace Updater
                             }
 
 
-                            WTResponse<T> resObj = JsonConvert.DeserializeObject<WTResponse<T>>(requestString);
+                            WTResponse<T> resObj = JsonConvert.DeserializeObject<WTResponse<T>>(responseString);
                             onSuccess(resObj.result);
 
 
@@ -122,7 +122,7 @@ namespace Updater
                                 {
                                     if (onStrResult != null)
                                     {
-                                        onStrResult(requestString);
+                                        onStrResult(responseString);
 
                                     }
 
@@ -137,7 +137,7 @@ namespace Updater
                         }
 
 
-                        T resObj = JsonConvert.DeserializeObject<T>(requestString);
+                        T resObj = JsonConvert.DeserializeObject<T>(responseString);
                         if (Application.Current != null)
                         {
                             Application.Current.Dispatcher.Invoke(delegate
@@ -176,7 +176,7 @@ namespace Updater
             //创建线程
             Thread oThreadSend = new Thread(delegate ()
             {
-                string requestString = "";
+                string responseString = "";
 
                 //请求的URL地址
                 string sRequestUrl = GlobalData.getServerAddress() + requestInfo.api;
@@ -203,7 +203,7 @@ namespace Updater
                         encoding = "UTF-8"; //默认编码
                     }
                     var responseReader = new StreamReader(httpResponse.GetResponseStream(), Encoding.GetEncoding(encoding));
-                    requestString = responseReader.ReadToEnd();
+                    responseString = responseReader.ReadToEnd();
                     httpResponse.Close();
 
                 }
@@ -220,7 +220,7 @@ namespace Updater
                 WTEasyResponse resObj;
                 try
                 {
-                    resObj = JsonConvert.DeserializeObject<WTEasyResponse>(requestString);
+                    resObj = JsonConvert.DeserializeObject<WTEasyResponse>(responseString);
                 }
                 catch (Exception ex)
                 {
@@ -278,7 +278,7 @@ namespace Updater
                 String jsonRequest = JsonConvert.SerializeObject(requestInfo.paramDict);
 
 
-                string requestString = "";
+                string responseString = "";
                 try
                 {
                     var writer = new StreamWriter(httpRequest.GetRequestStream());
@@ -292,7 +292,7 @@ namespace Updater
                         encoding = "UTF-8"; //默认编码
                     }
                     var responseReader = new StreamReader(httpResponse.GetResponseStream(), Encoding.GetEncoding(encoding));
-                    requestString = responseReader.ReadToEnd();
+                    responseString = responseReader.ReadToEnd();
                     httpResponse.Close();
 
                 }
@@ -309,7 +309,7 @@ namespace Updater
                 WTResponseListResult<T> resObj;
                 try
                 {
-                    resObj = JsonConvert.DeserializeObject<WTResponseListResult<T>>(requestString);
+                    resObj = JsonConvert.DeserializeObject<WTResponseListResult<T>>(responseString);
                 }
                 catch (Exception ex)
                 {

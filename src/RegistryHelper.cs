@@ -31,14 +31,14 @@ namespace Updater
 
             // Opened writable even though only read; a missing subkey yields null and the method
             // returns an empty string rather than throwing.
-            RegistryKey folder = root.OpenSubKey(subkey, true);
+            RegistryKey key = root.OpenSubKey(subkey, true);
 
-            if (folder != null)
+            if (key != null)
             {
                 // A missing value and a null value both collapse to an empty string, so callers
                 // cannot tell them from a stored empty string.
-                registData = folder.GetValue(name)?.ToString() ?? "";
-                folder.Close();
+                registData = key.GetValue(name)?.ToString() ?? "";
+                key.Close();
             }
 
             return registData;
@@ -91,18 +91,18 @@ namespace Updater
 
         /// <param name="name">数据项名称</param>
 
-        public void DeleteRegist(RegistryKey root, string subkey, string name)
+        public void DeleteRegistryData(RegistryKey root, string subkey, string name)
         {
 
-            RegistryKey folder = root.OpenSubKey(subkey, true);
+            RegistryKey key = root.OpenSubKey(subkey, true);
 
             // OpenSubKey returns null for a missing key, which leaves nothing to delete.
-            if (folder == null)
+            if (key == null)
             {
                 return;
             }
 
-            string[] valueNames = folder.GetValueNames();
+            string[] valueNames = key.GetValueNames();
 
             foreach (var item in valueNames)
             {
@@ -111,13 +111,13 @@ namespace Updater
                 {
 
                     // Removes the value written by SetRegistryData.
-                    folder.DeleteValue(name);
+                    key.DeleteValue(name);
 
                 }
 
             }
 
-            folder.Close();
+            key.Close();
 
         }
 
